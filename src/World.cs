@@ -32,7 +32,7 @@ namespace AndResistanceWasFutile
         public World(int width, int height)
         {
 
-            Map = Map.Load(Application.StartupPath + "\\escape.xml");
+            Map = Map.Load(System.IO.Path.Combine(Application.StartupPath, "escape.xml"));
             Renderer = new Renderer(width, height, "Escape");
             Renderer.SetupScreen();
             // Textures must be assigned to every layer before InitLayer runs, since InitLayer
@@ -121,7 +121,7 @@ namespace AndResistanceWasFutile
             SystemManager.GetSystem<ScriptSystem>().RegisterEntity(player,
                 new ScriptComponent()
                 {
-                    ScriptPath = Application.StartupPath + "\\player.txt"
+                    ScriptPath = System.IO.Path.Combine(Application.StartupPath, "player.txt")
                 }
             );
 
@@ -203,7 +203,7 @@ namespace AndResistanceWasFutile
             SystemManager.GetSystem<ScriptSystem>().RegisterEntity(ful,
                 new ScriptComponent()
                 {
-                    ScriptPath = Application.StartupPath + "\\cannon.txt"
+                    ScriptPath = System.IO.Path.Combine(Application.StartupPath, "cannon.txt")
                 }
             );
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AndResistanceWasFutile.Components;
 using AndResistanceWasFutile.Managers;
-using LuaInterface;
+using NLua;
 using OpenTK;
 
 namespace AndResistanceWasFutile.Systems

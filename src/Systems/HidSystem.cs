@@ -101,7 +101,7 @@ namespace AndResistanceWasFutile.Systems
                         }
                         PassedFrames++;
                         var pait = entity.GetComponent<Components.PositionComponent>();
-                        _world.Engine.Play2D(Application.StartupPath + "\\sound\\pang2.wav", false);
+                        _world.Engine.Play2D(System.IO.Path.Combine(Application.StartupPath, "sound", "pang2.wav"), false);
                         // The camera offset is the negated shooter position, truncated to whole
                         // units.
                         var camera = new Vector2((int)-entity.GetComponent<Components.PositionComponent>().X, (int)-entity.GetComponent<Components.PositionComponent>().Y);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using AndResistanceWasFutile.Components;
 using AndResistanceWasFutile.Managers;
-using LuaInterface;
+using NLua;
 
 namespace AndResistanceWasFutile.Systems
 {

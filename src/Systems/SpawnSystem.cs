@@ -40,7 +40,7 @@ namespace AndResistanceWasFutile.Systems
                     Managers.SystemManager.GetSystem<PositionSystem>().RegisterEntity(copy);
                     Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(copy);
                     // Every spawned enemy runs the same script from the startup folder.
-                    Managers.SystemManager.GetSystem<ScriptSystem>().RegisterEntity(copy, new ScriptComponent{ScriptPath = Application.StartupPath + "\\enemy.txt"});
+                    Managers.SystemManager.GetSystem<ScriptSystem>().RegisterEntity(copy, new ScriptComponent{ScriptPath = System.IO.Path.Combine(Application.StartupPath, "enemy.txt")});
                     Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(copy, new AnimationComponent{NoFrames = 4,Speed = 10f,StartFrame = 0,Repeat = 100000,CurrentFrame=0});
                     // Offsets are applied after RenderSystem has given the copy its position. X
                     // becomes the spawner's X plus a value from -80 to -41, because the upper
