@@ -124,9 +124,10 @@ namespace AndResistanceWasFutile.Managers
         /// <param name="c">Component instance.</param>
         public static void SetComponent(Entity e, IComponent c)
         {
-            // Replaces or adds only in the per-entity map; the type indexes are left unchanged, so
-            // a newly added type stays invisible to GetEntities and GetComponents.
+            // Replaces or adds in the per-entity map, then lists the component in the type indexes
+            // so that GetEntities and GetComponents see a newly added type.
             ComponentsOnEntity[e][c.GetType()] = c;
+            RegisterComponent(c, e);
         }
 
         /// <summary>

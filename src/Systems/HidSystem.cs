@@ -138,9 +138,9 @@ namespace AndResistanceWasFutile.Systems
                                     continue;
                                 }
                                 rendanPang.Add(feind);
-                                // The post-increment puts the old count in the title, so it shows
-                                // one less than the kills so far.
-                                _world.Renderer.Title = "And resistance was futile. Kills:" + kils++ +" Health: " +Managers.TagManager.GetEntityByName("player").GetComponent<Components.FulComponent>().Health;
+                                // The pre-increment puts the new count in the title, so it shows
+                                // the kills so far.
+                                _world.Renderer.Title = "And resistance was futile. Kills:" + ++kils +" Health: " +Managers.TagManager.GetEntityByName("player").GetComponent<Components.FulComponent>().Health;
                                 
                                 Entity blutSpray;
 
