@@ -7,6 +7,7 @@ using AndResistanceWasFutile;
 using AndResistanceWasFutile.Managers;
 using AndResistanceWasFutile.Systems;
 using OpenTK.Graphics.OpenGL;
+using Xunit;
 
 namespace AndResistanceWasFutile.Tests
 {
@@ -39,7 +40,8 @@ namespace AndResistanceWasFutile.Tests
                             .GetValue(SystemManager.GetSystem<SpawnSystem>());
                         world.Renderer.UpdateFrame += (sender, e) =>
                         {
-                            if (!step(world, ++frame))
+                            Assert.True(++frame < 1200, "the test's steps did not end within 1200 frames");
+                            if (!step(world, frame))
                                 world.Renderer.Exit();
                         };
                         started = true;
@@ -79,13 +81,13 @@ namespace AndResistanceWasFutile.Tests
         }
 
         /// <summary>
-        /// Runs xdotool against the game window, as a player's keys and mouse would reach it; the
-        /// window sees the input from the next frame on.
+        /// Runs xdotool on the focused game window, as a player's keys and mouse would reach it;
+        /// the window sees the input from the next frame on.
         /// </summary>
         public static void Input(World world, string arguments)
         {
-            var xdotool = Process.Start(new ProcessStartInfo("xdotool",
-                arguments.Replace("$window", world.Renderer.WindowInfo.Handle.ToString())) { UseShellExecute = false });
+            var xdotool = Process.Start(new ProcessStartInfo("xdotool", ("windowfocus --sync $window " + arguments)
+                .Replace("$window", world.Renderer.WindowInfo.Handle.ToString())) { UseShellExecute = false });
             xdotool.WaitForExit();
         }
 

@@ -1,9 +1,14 @@
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using AndResistanceWasFutile.Components;
+using AndResistanceWasFutile.Managers;
+using AndResistanceWasFutile.Systems;
 using Xunit;
 
 namespace AndResistanceWasFutile.Tests
 {
-    public class StartTests
+    public class WorldTests
     {
         [Fact]
         public void TheGameOpensItsWindowAndDrawsEveryLayer()
@@ -32,6 +37,45 @@ namespace AndResistanceWasFutile.Tests
                 Assert.Equal(0xf0f0f0, Game.Pixel(-100, 190));
                 return false;
             });
+        }
+
+        [Fact]
+        public void RestartSetsUpLayersSystemsAndEntitiesAgain()
+        {
+            Game.Play((world, frame) =>
+            {
+                if (frame != 5)
+                    return frame < 30;
+                int[] arrays = world.Map.Layers.Select(layer => layer.VaoId).ToArray();
+                var render = SystemManager.GetSystem<RenderSystem>();
+                int triggers = ComponentManager.GetEntities<TriggerComponent>().Count;
+
+                world.Restart();
+
+                Assert.All(world.Map.Layers, layer => Assert.DoesNotContain(layer.VaoId, arrays));
+                Assert.NotSame(render, SystemManager.GetSystem<RenderSystem>());
+                Assert.Equal(2 * triggers, ComponentManager.GetEntities<TriggerComponent>().Count);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void TheRabbitLoopsItsSixFramesSteppingEveryFifthFrame()
+        {
+            var frames = new List<int>();
+            Game.Play((world, frame) =>
+            {
+                var rabbit = ComponentManager.GetEntities<AnimationComponent>()[1];
+                var animation = rabbit.GetComponent<AnimationComponent>();
+                // The frame just updated was CurrentFrame - 1; only multiples of Speed step.
+                if (frames.Count > 0 && (world.CurrentFrame - 1) % 5 != 0)
+                    Assert.Equal(frames.Last(), animation.CurrentFrame);
+                frames.Add(animation.CurrentFrame);
+                Assert.Equal((animation.CurrentFrame + 12) * 12, rabbit.GetComponent<RenderComponent>().RenderInfo.TextureCoord.X);
+                return frame < 70;
+            });
+            Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, frames.Distinct().OrderBy(f => f));
+            Assert.Contains(Enumerable.Range(1, frames.Count - 1), i => frames[i - 1] == 5 && frames[i] == 0);
         }
     }
 }
