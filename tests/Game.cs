@@ -3,7 +3,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
-using AndResistanceWasFutile;
 using AndResistanceWasFutile.Managers;
 using AndResistanceWasFutile.Systems;
 using OpenTK.Graphics.OpenGL;

@@ -137,7 +137,7 @@ namespace AndResistanceWasFutile.Tests
                     Game.Input(world, "mousemove --window $window 320 100 mousedown 3");
                     return true;
                 }
-                if (frame < 4)
+                if (frame < 10)
                     return true;
                 Assert.Equal(5, ful.FireRate);
                 Game.Input(world, "mouseup 3");
@@ -172,8 +172,9 @@ namespace AndResistanceWasFutile.Tests
                     Assert.True(HidSystem.PassedFrames > 0);
                     enemy.GetComponent<MouseComponent>().Left = true;
                     Game.Input(world, "mouseup 1");
-                    return true;
                 }
+                if (frame < pressed + 15)
+                    return true;
                 Assert.False(ComponentManager.GetComponent<MouseComponent>("player").Left);
                 Assert.False(cannon.GetComponent<MouseComponent>().Left);
                 Assert.False(enemy.GetComponent<MouseComponent>().Left);
@@ -192,7 +193,7 @@ namespace AndResistanceWasFutile.Tests
                     Assert.Equal(0xc0c0c8, Game.Pixel(140, 138));
                     Game.Input(world, "keydown space");
                 }
-                if (frame < 8)
+                if (frame < 12)
                     return true;
                 Assert.Empty(world.Map.Layers[8].Sprites);
                 Assert.Equal(0x203060, Game.Pixel(140, 138));

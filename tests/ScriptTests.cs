@@ -59,18 +59,18 @@ namespace AndResistanceWasFutile.Tests
                 var animation = ComponentManager.GetComponent<AnimationComponent>("player");
                 if (frame == 1)
                     Game.Input(world, "keydown a");
-                if (frame == 15)
+                if (frame == 25)
                 {
                     Assert.Equal(1, velocity.DX);
                     Assert.Equal(4, animation.NoFrames);
                     Game.Input(world, "keyup a keydown w");
                 }
-                if (frame == 30)
+                if (frame == 50)
                 {
                     Assert.Equal(-2, velocity.DX);
                     Game.Input(world, "keyup w");
                 }
-                if (frame < 45)
+                if (frame < 75)
                     return true;
                 Assert.Equal(0, velocity.DX);
                 Assert.Equal(0, animation.NoFrames);

@@ -77,7 +77,7 @@ void main()
 
         public void SetupScreen()
         {
-            GL.Viewport(0, 0, Width, Height);
+            GL.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
             GL.ClearColor(Color.Black);
             GL.Enable(EnableCap.Blend);
             GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
@@ -145,7 +145,7 @@ void main()
             _textureSizeLocation = GL.GetUniformLocation(program, "textureSize");
 
             GL.UseProgram(program);
-            GL.Uniform2(GL.GetUniformLocation(program, "screen"), new Vector2(Width, Height));
+            GL.Uniform2(GL.GetUniformLocation(program, "screen"), new Vector2(ClientSize.Width, ClientSize.Height));
             GL.Uniform1(GL.GetUniformLocation(program, "image"), 0);
         }
 
