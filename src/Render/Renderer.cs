@@ -146,7 +146,6 @@ void main()
 
             GL.UseProgram(program);
             GL.Uniform2(GL.GetUniformLocation(program, "screen"), new Vector2(ClientSize.Width, ClientSize.Height));
-            GL.Uniform1(GL.GetUniformLocation(program, "image"), 0);
         }
 
         /// <summary>
