@@ -171,22 +171,26 @@ void main()
 
             int count = Math.Min(sprites.Count, batch.Size);
             var data = new float[count * VerticesPerSprite * FloatsPerVertex];
+            int at = 0;
+            void Put(float x, float y, float u, float v)
+            {
+                data[at++] = x;
+                data[at++] = y;
+                data[at++] = u;
+                data[at++] = v;
+            }
             for (int i = 0; i < count; i++)
             {
                 Vertex s = sprites[i];
                 float left = s.Position.X, bottom = s.Position.Y;
                 float right = left + s.Size.X, top = bottom + s.Size.Y;
                 Vector4 t = s.TextureCoord;
-                float[] quad =
-                {
-                    left, top, t.X, t.Y,
-                    left, bottom, t.X, t.W,
-                    right, bottom, t.Z, t.W,
-                    left, top, t.X, t.Y,
-                    right, bottom, t.Z, t.W,
-                    right, top, t.Z, t.Y
-                };
-                quad.CopyTo(data, i * quad.Length);
+                Put(left, top, t.X, t.Y);
+                Put(left, bottom, t.X, t.W);
+                Put(right, bottom, t.Z, t.W);
+                Put(left, top, t.X, t.Y);
+                Put(right, bottom, t.Z, t.W);
+                Put(right, top, t.Z, t.Y);
             }
 
             GL.BindBuffer(BufferTarget.ArrayBuffer, drawn.VboId);
