@@ -60,8 +60,8 @@ namespace AndResistanceWasFutile.Systems
             if (_entities == null) _entities = new List<Entity> { e };
             else if (!_entities.Contains(e)) _entities.Add(e);
 
-            // With no component given, a default animation component is registered.
-            ComponentManager.RegisterComponent((c.Length>0)?c[0]:new AnimationComponent(), e);
+            // With no component given, a default spawn component is registered.
+            ComponentManager.RegisterComponent((c.Length>0)?c[0]:new SpawnComponent(), e);
         }
     }
 }
