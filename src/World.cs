@@ -443,14 +443,15 @@ namespace AndResistanceWasFutile
 
         /// <summary>
         /// Renders an empty list only to have the renderer create the vertex array, which is then
-        /// kept on the layer for later uploads.
+        /// kept on the layer for later uploads; on a restart the layer's array is emptied and reused.
         /// </summary>
         private void InitLayer(Layer layer)
         {
             VertexBatch batch = new VertexBatch
             {
                 TexId = layer.TextureId,
-                Size = 1000
+                Size = 1000,
+                VaoId = layer.VaoId
             };
 
             Renderer.Render(batch, new List<Vertex>(), BufferUsageHint.DynamicDraw);

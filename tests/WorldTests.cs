@@ -52,7 +52,7 @@ namespace AndResistanceWasFutile.Tests
 
                 world.Restart();
 
-                Assert.All(world.Map.Layers, layer => Assert.DoesNotContain(layer.VaoId, arrays));
+                Assert.Equal(arrays, world.Map.Layers.Select(layer => layer.VaoId));
                 Assert.NotSame(render, SystemManager.GetSystem<RenderSystem>());
                 Assert.Equal(2 * triggers, ComponentManager.GetEntities<TriggerComponent>().Count);
                 return true;

@@ -160,12 +160,12 @@ void main()
         }
 
         /// <summary>
-        /// Uploads at most batch.Size sprites; a batch with VaoId 0 gets a new vertex array, which
-        /// is drawn every frame from then on.
+        /// Uploads at most batch.Size sprites; a batch whose VaoId names no array made here gets a
+        /// new vertex array, which is drawn every frame from then on.
         /// </summary>
         public void Render(VertexBatch batch, List<Vertex> sprites, BufferUsageHint hint)
         {
-            if (batch.VaoId == 0)
+            if (!_batches.Exists(b => b.VaoId == batch.VaoId))
                 batch.VaoId = NewBatch();
             Batch drawn = _batches.Find(b => b.VaoId == batch.VaoId);
 
