@@ -35,14 +35,14 @@ namespace AndResistanceWasFutile.Systems
                     Position = new Vector2(position.X, position.Y)
                 };
             }
-            DoThing();
+            RebuildLayerSprites();
         }
 
         /// <summary>
         /// Rebuilds the sprite list of every layer that still has render components. A layer whose
         /// last component was removed keeps its old sprites.
         /// </summary>
-        public void DoThing()
+        public void RebuildLayerSprites()
         {
             foreach (var id in ComponentManager.GetComponents<RenderComponent>().GroupBy(p => p.LayerId).Select(p => p.Key))
                 _world.Map.Layers[id].Sprites = ComponentManager.GetComponents<RenderComponent>()
