@@ -31,8 +31,8 @@ namespace AndResistanceWasFutile.Systems
         /// Enemies already counted as kills, so one enemy is counted and sprayed only once while
         /// the button stays held.
         /// </summary>
-        List<Entity> rendanPang=new List<Entity>();
-        int kils=0;
+        List<Entity> _killedEnemies=new List<Entity>();
+        int _kills=0;
         public HidSystem(World world)
         {
             _world = world;
@@ -108,74 +108,74 @@ namespace AndResistanceWasFutile.Systems
                         // Turns window pixels into world units: the origin moves to the centre of
                         // a 640x480 view and Y flips to point up. A click at (320, 240) gives (0,
                         // 0) before the camera shift.
-                        var mausX = _m.X - 320;
-                        var mausY = (_m.Y - 240) * -1;
-                        mausX -= (int)camera.X+100;
+                        var mouseX = _m.X - 320;
+                        var mouseY = (_m.Y - 240) * -1;
+                        mouseX -= (int)camera.X+100;
                         // The Y camera shift is scaled by the parallax factor so the click lines
                         // up with the layer the enemies are drawn on.
-                        mausY -= (int)(camera.Y * Managers.ComponentManager.GetComponent<Components.ParallaxComponent>("parallax").ParallaxFactorY);
+                        mouseY -= (int)(camera.Y * Managers.ComponentManager.GetComponent<Components.ParallaxComponent>("parallax").ParallaxFactorY);
                         
                         // Every enemy's Left flag is cleared before the hit test, so only enemies
                         // hit by this shot keep it set.
-                        foreach (Entity feind in Managers.TagManager.GetEntitiesByTag("enemies"))
+                        foreach (Entity enemy in Managers.TagManager.GetEntitiesByTag("enemies"))
                         {
-                            var pos = feind.GetComponent<Components.PositionComponent>();
-                            feind.GetComponent<Components.MouseComponent>().Left = false;
+                            var pos = enemy.GetComponent<Components.PositionComponent>();
+                            enemy.GetComponent<Components.MouseComponent>().Left = false;
                             // Hit box is 16 by 16 from the enemy's position, with strict bounds on
                             // every edge, so a click exactly on an edge misses.
-                            if (mausX > pos.X && mausX < pos.X + 16 && mausY > pos.Y && mausY < pos.Y + 16)
+                            if (mouseX > pos.X && mouseX < pos.X + 16 && mouseY > pos.Y && mouseY < pos.Y + 16)
                             {
                                 // A dead enemy gets DX 1 so it drifts. PositionSystem removes it
                                 // once PhysicsSystem has damped DX below 0.1.
-                                feind.GetComponent<Components.FulComponent>().Dead = true;
-                                feind.GetComponent<Components.VelocityComponent>().DX = 1;
-                                feind.GetComponent<Components.MouseComponent>().Left = true;
+                                enemy.GetComponent<Components.FulComponent>().Dead = true;
+                                enemy.GetComponent<Components.VelocityComponent>().DX = 1;
+                                enemy.GetComponent<Components.MouseComponent>().Left = true;
 
-                                if (rendanPang.Contains(feind))
+                                if (_killedEnemies.Contains(enemy))
                                 {
                                     // An enemy already counted is still marked dead again but gets
                                     // no new kill or spray.
                                     continue;
                                 }
-                                rendanPang.Add(feind);
+                                _killedEnemies.Add(enemy);
                                 // The pre-increment puts the new count in the title, so it shows
                                 // the kills so far.
-                                _world.Renderer.Title = "And resistance was futile. Kills:" + ++kils +" Health: " +Managers.TagManager.GetEntityByName("player").GetComponent<Components.FulComponent>().Health;
+                                _world.Renderer.Title = "And resistance was futile. Kills:" + ++_kills +" Health: " +Managers.TagManager.GetEntityByName("player").GetComponent<Components.FulComponent>().Health;
                                 
-                                Entity blutSpray;
+                                Entity bloodSpray;
 
                                 // Which spray is made depends on the enemy's animation state.
                                 // Enemies starting below frame 3 get a spray picked by their
                                 // current frame: below 2, 2 or above but not 3, or exactly 3. The
                                 // three cases do not overlap.
-                                if (feind.GetComponent<Components.AnimationComponent>().StartFrame < 3&&feind.GetComponent<Components.AnimationComponent>().CurrentFrame<2)
+                                if (enemy.GetComponent<Components.AnimationComponent>().StartFrame < 3&&enemy.GetComponent<Components.AnimationComponent>().CurrentFrame<2)
                                 {
-                                    blutSpray = new Entity();
+                                    bloodSpray = new Entity();
 
-                                    Managers.TagManager.RegisterEntityTag("blood", blutSpray);
+                                    Managers.TagManager.RegisterEntityTag("blood", bloodSpray);
 
                                     Managers.SystemManager.GetSystem<PositionSystem>().RegisterEntity(
-                                        blutSpray);
-                                    Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(blutSpray);
+                                        bloodSpray);
+                                    Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(bloodSpray);
                                     // The blood sprite copies sprite 0 of layer 4, so that layer
                                     // must hold at least one sprite.
-                                    Managers.SystemManager.GetSystem<RenderSystem>().RegisterEntity(blutSpray,
+                                    Managers.SystemManager.GetSystem<RenderSystem>().RegisterEntity(bloodSpray,
                                         new Components.RenderComponent
                                         {
                                             LayerId = 4,
                                             RenderInfo = _world.Map.Layers[4].Sprites[0]
                                         });
-                                    blutSpray.GetComponent<Components.PositionComponent>().X = pos.X-28;
+                                    bloodSpray.GetComponent<Components.PositionComponent>().X = pos.X-28;
                                     // The spray is placed at the click height, not at the enemy's
                                     // Y.
-                                    blutSpray.GetComponent<Components.PositionComponent>().Y = mausY - 10;
+                                    bloodSpray.GetComponent<Components.PositionComponent>().Y = mouseY - 10;
 
                                     // The spray starts with the enemy's DX, which was just set to
                                     // 1, so it drifts the same way as the body.
-                                    blutSpray.GetComponent<Components.VelocityComponent>().DX =
-                                        feind.GetComponent<Components.VelocityComponent>().DX;
+                                    bloodSpray.GetComponent<Components.VelocityComponent>().DX =
+                                        enemy.GetComponent<Components.VelocityComponent>().DX;
                                     
-                                    Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(blutSpray,
+                                    Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(bloodSpray,
                                         new Components.AnimationComponent
                                         {
                                             NoFrames = 5,
@@ -184,28 +184,28 @@ namespace AndResistanceWasFutile.Systems
                                             Repeat = 0
                                         });
                                 }
-                                 if (feind.GetComponent<Components.AnimationComponent>().StartFrame < 3 && feind.GetComponent<Components.AnimationComponent>().CurrentFrame >= 2 && feind.GetComponent<Components.AnimationComponent>().CurrentFrame != 3)
+                                 if (enemy.GetComponent<Components.AnimationComponent>().StartFrame < 3 && enemy.GetComponent<Components.AnimationComponent>().CurrentFrame >= 2 && enemy.GetComponent<Components.AnimationComponent>().CurrentFrame != 3)
                                  {
-                                     blutSpray = new Entity();
+                                     bloodSpray = new Entity();
 
-                                     Managers.TagManager.RegisterEntityTag("blood", blutSpray);
+                                     Managers.TagManager.RegisterEntityTag("blood", bloodSpray);
 
                                      Managers.SystemManager.GetSystem<PositionSystem>().RegisterEntity(
-                                         blutSpray);
-                                     Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(blutSpray);
-                                     Managers.SystemManager.GetSystem<RenderSystem>().RegisterEntity(blutSpray,
+                                         bloodSpray);
+                                     Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(bloodSpray);
+                                     Managers.SystemManager.GetSystem<RenderSystem>().RegisterEntity(bloodSpray,
                                          new Components.RenderComponent
                                          {
                                              LayerId = 4,
                                              RenderInfo = _world.Map.Layers[4].Sprites[0]
                                          });
-                                     blutSpray.GetComponent<Components.PositionComponent>().X = pos.X - 28;
-                                     blutSpray.GetComponent<Components.PositionComponent>().Y = mausY - 10;
+                                     bloodSpray.GetComponent<Components.PositionComponent>().X = pos.X - 28;
+                                     bloodSpray.GetComponent<Components.PositionComponent>().Y = mouseY - 10;
 
-                                     blutSpray.GetComponent<Components.VelocityComponent>().DX =
-                                         feind.GetComponent<Components.VelocityComponent>().DX;
+                                     bloodSpray.GetComponent<Components.VelocityComponent>().DX =
+                                         enemy.GetComponent<Components.VelocityComponent>().DX;
 
-                                     Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(blutSpray,
+                                     Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(bloodSpray,
                                          new Components.AnimationComponent
                                          {
                                              NoFrames = 5,
@@ -214,27 +214,27 @@ namespace AndResistanceWasFutile.Systems
                                              Repeat = 0
                                          });
                                  }
-                                if (feind.GetComponent<Components.AnimationComponent>().StartFrame < 3 && feind.GetComponent<Components.AnimationComponent>().CurrentFrame == 3)
+                                if (enemy.GetComponent<Components.AnimationComponent>().StartFrame < 3 && enemy.GetComponent<Components.AnimationComponent>().CurrentFrame == 3)
                                {
-                                   blutSpray = new Entity();
+                                   bloodSpray = new Entity();
 
-                                   Managers.TagManager.RegisterEntityTag("blood", blutSpray);
+                                   Managers.TagManager.RegisterEntityTag("blood", bloodSpray);
 
-                                   Managers.SystemManager.GetSystem<PositionSystem>().RegisterEntity(blutSpray);
-                                   Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(blutSpray);
-                                   Managers.SystemManager.GetSystem<RenderSystem>().RegisterEntity(blutSpray,
+                                   Managers.SystemManager.GetSystem<PositionSystem>().RegisterEntity(bloodSpray);
+                                   Managers.SystemManager.GetSystem<PhysicsSystem>().RegisterEntity(bloodSpray);
+                                   Managers.SystemManager.GetSystem<RenderSystem>().RegisterEntity(bloodSpray,
                                        new Components.RenderComponent
                                        {
                                            LayerId = 4,
                                            RenderInfo = _world.Map.Layers[4].Sprites[0]
                                        });
-                                   blutSpray.GetComponent<Components.PositionComponent>().X = pos.X-28;
-                                   blutSpray.GetComponent<Components.PositionComponent>().Y = mausY -10;
+                                   bloodSpray.GetComponent<Components.PositionComponent>().X = pos.X-28;
+                                   bloodSpray.GetComponent<Components.PositionComponent>().Y = mouseY -10;
 
-                                   blutSpray.GetComponent<Components.VelocityComponent>().DX =
-                                       feind.GetComponent<Components.VelocityComponent>().DX;
+                                   bloodSpray.GetComponent<Components.VelocityComponent>().DX =
+                                       enemy.GetComponent<Components.VelocityComponent>().DX;
 
-                                   Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(blutSpray,
+                                   Managers.SystemManager.GetSystem<AnimationSystem>().RegisterEntity(bloodSpray,
                                        new Components.AnimationComponent
                                        {
                                            NoFrames = 8,
@@ -245,7 +245,7 @@ namespace AndResistanceWasFutile.Systems
                                }
                                 // Enemies starting above frame 3 spray only when the world frame
                                 // is a multiple of 5, and without copying the enemy's velocity.
-                                if (feind.GetComponent<Components.AnimationComponent>().StartFrame > 3&&_world.CurrentFrame % 5 == 0)
+                                if (enemy.GetComponent<Components.AnimationComponent>().StartFrame > 3&&_world.CurrentFrame % 5 == 0)
                                 {
                                     Entity spray;
                                     spray = new Entity();
