@@ -73,9 +73,9 @@ namespace AndResistanceWasFutile.Systems
                     // Cleared every frame and then overwritten by W, A, D in that order, so when
                     // several keys are held the last one checked, D, wins.
                     entity.GetComponent<Components.KeyComponent>().Key = "";
-                    if (_k[key: Key.W]) entity.GetComponent<Components.KeyComponent>().Key = "w";
-                    if (_k[key: Key.A]) entity.GetComponent<Components.KeyComponent>().Key = "a";
-                    if (_k[key: Key.D]) entity.GetComponent<Components.KeyComponent>().Key = "d";
+                    if (_k[Key.W]) entity.GetComponent<Components.KeyComponent>().Key = "w";
+                    if (_k[Key.A]) entity.GetComponent<Components.KeyComponent>().Key = "a";
+                    if (_k[Key.D]) entity.GetComponent<Components.KeyComponent>().Key = "d";
 
                     if (_m[MouseButton.Right])
                     {
@@ -84,7 +84,7 @@ namespace AndResistanceWasFutile.Systems
                         // it back.
                         Managers.TagManager.GetEntityByName("player").GetComponent<Components.FulComponent>().FireRate = 5;
                     }
-                    if (_m[button:MouseButton.Left])
+                    if (_m[MouseButton.Left])
                     {
 
                         entity.GetComponent<Components.MouseComponent>().Left = true;
@@ -100,7 +100,6 @@ namespace AndResistanceWasFutile.Systems
                             break;
                         }
                         PassedFrames++;
-                        var pait = entity.GetComponent<Components.PositionComponent>();
                         _world.Engine.Play2D(System.IO.Path.Combine(Application.StartupPath, "sound", "pang2.wav"), false);
                         // The camera offset is the negated shooter position, truncated to whole
                         // units.
@@ -247,8 +246,7 @@ namespace AndResistanceWasFutile.Systems
                                 // is a multiple of 5, and without copying the enemy's velocity.
                                 if (enemy.GetComponent<Components.AnimationComponent>().StartFrame > 3&&_world.CurrentFrame % 5 == 0)
                                 {
-                                    Entity spray;
-                                    spray = new Entity();
+                                    Entity spray = new Entity();
 
                                     Managers.TagManager.RegisterEntityTag("blood", spray);
 
