@@ -168,21 +168,21 @@ namespace AndResistanceWasFutile
 
             //CANNON
 
-            Entity ful = new Entity();
+            Entity cannon = new Entity();
 
             // Tagged "player" (a tag, not the unique name) so code that looks up the tag finds the
             // cannon as well as the player entity.
-            TagManager.RegisterEntityTag("player", ful);
+            TagManager.RegisterEntityTag("player", cannon);
             // Uses the same position and velocity objects as the player, so the cannon is carried
             // along with the player.
-            ful.RegisterComponent(player.GetComponent<PositionComponent>());
-            ful.RegisterComponent(player.GetComponent<VelocityComponent>());
-            ComponentManager.RegisterComponent(new MouseComponent(), ful);
-            ComponentManager.RegisterComponent(new KeyComponent(), ful);
+            cannon.RegisterComponent(player.GetComponent<PositionComponent>());
+            cannon.RegisterComponent(player.GetComponent<VelocityComponent>());
+            ComponentManager.RegisterComponent(new MouseComponent(), cannon);
+            ComponentManager.RegisterComponent(new KeyComponent(), cannon);
 
-            SystemManager.GetSystem<HidSystem>().RegisterEntity(ful);
+            SystemManager.GetSystem<HidSystem>().RegisterEntity(cannon);
 
-            SystemManager.GetSystem<RenderSystem>().RegisterEntity(ful,
+            SystemManager.GetSystem<RenderSystem>().RegisterEntity(cannon,
                 new RenderComponent()
                 {
                     LayerId = 3,
@@ -190,7 +190,7 @@ namespace AndResistanceWasFutile
                 }
             );
 
-            SystemManager.GetSystem<AnimationSystem>().RegisterEntity(ful,
+            SystemManager.GetSystem<AnimationSystem>().RegisterEntity(cannon,
                 new AnimationComponent()
                 {
                     NoFrames = 0,
@@ -200,7 +200,7 @@ namespace AndResistanceWasFutile
                 }
             );
 
-            SystemManager.GetSystem<ScriptSystem>().RegisterEntity(ful,
+            SystemManager.GetSystem<ScriptSystem>().RegisterEntity(cannon,
                 new ScriptComponent()
                 {
                     ScriptPath = System.IO.Path.Combine(Application.StartupPath, "cannon.txt")
@@ -321,7 +321,7 @@ namespace AndResistanceWasFutile
             //SPAWNS
 
             //Number of copies made by each spawn point
-            List<int> sc = new List<int>
+            List<int> spawnCopies = new List<int>
             {
                 1, 
                 5,
@@ -337,8 +337,9 @@ namespace AndResistanceWasFutile
                 1
             };
 
-            // Spawn points are matched to counts by order in layer 5; sc holds twelve entries, so
-            // a thirteenth sprite would make sc[i] throw ArgumentOutOfRangeException.
+            // Spawn points are matched to counts by order in layer 5; spawnCopies holds twelve
+            // entries, so a thirteenth sprite would make spawnCopies[i] throw
+            // ArgumentOutOfRangeException.
             int i = 0;
             foreach (Vertex v in Map.Layers[5].Sprites)
             {
@@ -368,7 +369,7 @@ namespace AndResistanceWasFutile
                         new SpawnComponent()
                         {
                             Blueprint = trainStop,
-                            Copies = sc[i],
+                            Copies = spawnCopies[i],
                         },
                         new AnimationComponent()
                         {
