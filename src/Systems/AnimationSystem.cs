@@ -55,12 +55,12 @@ namespace AndResistanceWasFutile.Systems
 
                 // Sheet column index; with StartFrame -1 and CurrentFrame 1, column 0 is used,
                 // starting at x = 0.
-                var sender = ac.CurrentFrame + ac.StartFrame;
+                var column = ac.CurrentFrame + ac.StartFrame;
                 e.GetComponent<RenderComponent>().RenderInfo = new Render.Vertex
                 {
                     Position = rc.Position,
                     Size = rc.Size,
-                    TextureCoord = new Vector4(sender * ac.FrameWidth, 0, sender * ac.FrameWidth + ac.FrameWidth, ac.FrameHeight)
+                    TextureCoord = new Vector4(column * ac.FrameWidth, 0, column * ac.FrameWidth + ac.FrameWidth, ac.FrameHeight)
                 };
                 // Counts one completed pass when the last frame is shown, so Repeat 0 stops after
                 // one more pass.
