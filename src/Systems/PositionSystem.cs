@@ -12,7 +12,7 @@ namespace AndResistanceWasFutile.Systems
         private List<Entity> _entities;
         private World _world;
 
-        private int i=0;
+        private int _removedBlood=0;
         public PositionSystem(World world)
         {
             _world = world;
@@ -45,7 +45,7 @@ namespace AndResistanceWasFutile.Systems
                         // Removal is only queued here, so the tag lists being walked stay
                         // unchanged until Flush.
                         TagManager.SafeRemoveEntity(entity);
-                        i++;
+                        _removedBlood++;
 
                     }
                 }
