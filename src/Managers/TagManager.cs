@@ -12,7 +12,7 @@ namespace AndResistanceWasFutile.Managers
         /// Entities queued for removal, handled by Flush so that lists are not changed while they
         /// are being iterated.
         /// </summary>
-        public static List<Entity> RemoveTheese = new List<Entity>();
+        public static List<Entity> RemoveThese = new List<Entity>();
 
         /// <summary>
         /// Names are unique; a later registration under a name already taken is ignored.
@@ -88,7 +88,7 @@ namespace AndResistanceWasFutile.Managers
         /// </summary>
         public static void SafeRemoveEntity(Entity e)
         {
-            RemoveTheese.Add(e);
+            RemoveThese.Add(e);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace AndResistanceWasFutile.Managers
         /// </summary>
         public static void SafeRemoveEntity(Entity e, string tagName)
         {
-            RemoveTheese.Add(e);
+            RemoveThese.Add(e);
         }
 
         /// <summary>
@@ -104,13 +104,13 @@ namespace AndResistanceWasFutile.Managers
         /// </summary>
         public static void Flush()
         {
-            foreach (var e in RemoveTheese)
+            foreach (var e in RemoveThese)
             {
                 RemoveEntity(e);
             }
-            // Replaced after the loop rather than cleared during it, since changing RemoveTheese
+            // Replaced after the loop rather than cleared during it, since changing RemoveThese
             // while enumerating it would throw.
-            RemoveTheese = new List<Entity>();
+            RemoveThese = new List<Entity>();
         }
     }
 }
