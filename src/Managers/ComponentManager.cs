@@ -103,7 +103,7 @@ namespace AndResistanceWasFutile.Managers
         public static List<IComponent> GetComponentsOnEntity(Entity e)
         {
             // Returns a new list, so callers may change it without altering the entity.
-            return ComponentsOnEntity[e].Values.Select(p => p).ToList();
+            return ComponentsOnEntity[e].Values.ToList();
         }
 
         /// <summary>
